@@ -1,0 +1,27 @@
+using System.Collections.Concurrent;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Threading;
+using System.Xml.Schema;
+using System.Xml.Serialization;
+using UCT;
+using DX80;
+using UCT.Utilities;
+using SharpRaven.Data;
+
+namespace UCT
+{
+    /// <summary>
+    /// Interaction logic for MainWindow.xaml
+    /// </summary>
+    public partial class MainWindow : Window
+    {
+        public MainWindow()
+        {
+            // Sets the window's language to en-US before InitializeComponent, so bound numbers
+            // format the same regardless of the system culture.
+            this.Language = System.Windows.Markup.XmlLanguage.GetLanguage(System.Globalization.CultureInfo.GetCultureInfo("en-us").IetfLanguageTag);
+            InitializeComponent();
+        }
+    }
+}
