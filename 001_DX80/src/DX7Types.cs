@@ -1,6 +1,5 @@
 using System;
 
-using Protocols7;
 
 namespace DX80 {
     public enum PowerSupply : byte {

@@ -84,7 +84,7 @@ namespace DX80
         {
             get
             {
-                return (HostTimeout)(SystemParameters[GatewayLCDParameters.HostTimeout] ?? 0);
+                return (HostTimeout)(SystemParameters[GatewayLCDParameters.PARAMETER_LCD_GW_MODBUS_TIMEOUT] ?? 0);
             }
             set
             {
@@ -92,14 +92,14 @@ namespace DX80
                 // (HostTimeout)13 stores 0. Either way the register is flagged for writing.
                 if(Array.IndexOf(Enum.GetValues(typeof(HostTimeout)), value) != -1)
                 {
-                    SystemParameters[GatewayLCDParameters.HostTimeout] = (ushort)value;
+                    SystemParameters[GatewayLCDParameters.PARAMETER_LCD_GW_MODBUS_TIMEOUT] = (ushort)value;
                 }
                 else
                 {
-                    SystemParameters[GatewayLCDParameters.HostTimeout] = 0;
+                    SystemParameters[GatewayLCDParameters.PARAMETER_LCD_GW_MODBUS_TIMEOUT] = 0;
                 }
 
-                SystemParametersToWrite[GatewayLCDParameters.HostTimeout] = true;
+                SystemParametersToWrite[GatewayLCDParameters.PARAMETER_LCD_GW_MODBUS_TIMEOUT] = true;
                 OnPropertyChanged();
             }
         }
@@ -113,7 +113,7 @@ namespace DX80
             {
                 // The register is a set of DefaultOutputConditions flags; a null register has none
                 // set.
-                return ((DefaultOutputConditions)(DeviceParameters[GatewaySystemParameters.DefaultOutConditions] ?? 0)).HasFlag(DefaultOutputConditions.HostLinkFail);
+                return ((DefaultOutputConditions)(DeviceParameters[GatewaySystemParameters.SYSTEM_GW_DEFAULTS_ENABLE] ?? 0)).HasFlag(DefaultOutputConditions.HostLinkFail);
             }
             set
             {
@@ -129,7 +129,7 @@ namespace DX80
         {
             get
             {
-                return ((DefaultOutputConditions)(DeviceParameters[GatewaySystemParameters.DefaultOutConditions] ?? 0)).HasFlag(DefaultOutputConditions.NodeLinkFail);
+                return ((DefaultOutputConditions)(DeviceParameters[GatewaySystemParameters.SYSTEM_GW_DEFAULTS_ENABLE] ?? 0)).HasFlag(DefaultOutputConditions.NodeLinkFail);
             }
             set
             {
@@ -145,7 +145,7 @@ namespace DX80
         {
             get
             {
-                return ((DefaultOutputConditions)(DeviceParameters[GatewaySystemParameters.DefaultOutConditions] ?? 0)).HasFlag(DefaultOutputConditions.GatewayLinkFail);
+                return ((DefaultOutputConditions)(DeviceParameters[GatewaySystemParameters.SYSTEM_GW_DEFAULTS_ENABLE] ?? 0)).HasFlag(DefaultOutputConditions.GatewayLinkFail);
             }
             set
             {
@@ -158,7 +158,7 @@ namespace DX80
         {
             get
             {
-                return ((DeviceParameters[GatewaySystemParameters.DefaultOutConditions] ?? 0) & 0x01) == 0x01;
+                return ((DeviceParameters[GatewaySystemParameters.SYSTEM_GW_DEFAULTS_ENABLE] ?? 0) & 0x01) == 0x01;
             }
             set
             {
@@ -171,7 +171,7 @@ namespace DX80
         {
             get
             {
-                return ((DeviceParameters[GatewaySystemParameters.DefaultOutConditions] ?? 0) & 0x02) == 0x02;
+                return ((DeviceParameters[GatewaySystemParameters.SYSTEM_GW_DEFAULTS_ENABLE] ?? 0) & 0x02) == 0x02;
             }
             set
             {
@@ -190,7 +190,7 @@ namespace DX80
         {
             get
             {
-                return ((SystemParameters[GatewayLCDParameters.AutoRecoverMode] ?? 0) & 0x01) == 0x01;
+                return ((SystemParameters[GatewayLCDParameters.PARAMETER_LCD_GW_ERROR_RECOVERY] ?? 0) & 0x01) == 0x01;
             }
             set
             {
@@ -198,14 +198,14 @@ namespace DX80
                 {
                     // Only bit 0 is changed and the other bits of the register are kept. Example:
                     // 0x06 becomes 0x07 when set, and 0x07 becomes 0x06 when cleared.
-                    SystemParameters[GatewayLCDParameters.AutoRecoverMode] = (ushort)((SystemParameters[GatewayLCDParameters.AutoRecoverMode] ?? 0) | 0x01);
+                    SystemParameters[GatewayLCDParameters.PARAMETER_LCD_GW_ERROR_RECOVERY] = (ushort)((SystemParameters[GatewayLCDParameters.PARAMETER_LCD_GW_ERROR_RECOVERY] ?? 0) | 0x01);
                 }
                 else
                 {
-                    SystemParameters[GatewayLCDParameters.AutoRecoverMode] = (ushort)((SystemParameters[GatewayLCDParameters.AutoRecoverMode] ?? 0) & ~0x01);
+                    SystemParameters[GatewayLCDParameters.PARAMETER_LCD_GW_ERROR_RECOVERY] = (ushort)((SystemParameters[GatewayLCDParameters.PARAMETER_LCD_GW_ERROR_RECOVERY] ?? 0) & ~0x01);
                 }
 
-                SystemParametersToWrite[GatewayLCDParameters.AutoRecoverMode] = true;
+                SystemParametersToWrite[GatewayLCDParameters.PARAMETER_LCD_GW_ERROR_RECOVERY] = true;
 
                 OnPropertyChanged();
             }
@@ -225,12 +225,12 @@ namespace DX80
             get
             {
                 // A null register reads as 0.
-                return (ushort)(DeviceParameters[GatewaySystemParameters.NodeHeartbeat] ?? 0);
+                return (ushort)(DeviceParameters[GatewaySystemParameters.SYSTEM_GW_HEART_BEAT_NODE_INTERVAL] ?? 0);
             }
             set
             {
-                DeviceParameters[GatewaySystemParameters.NodeHeartbeat] = value;
-                DeviceParametersToWrite[GatewaySystemParameters.NodeHeartbeat] = true;
+                DeviceParameters[GatewaySystemParameters.SYSTEM_GW_HEART_BEAT_NODE_INTERVAL] = value;
+                DeviceParametersToWrite[GatewaySystemParameters.SYSTEM_GW_HEART_BEAT_NODE_INTERVAL] = true;
 
                 // Recomputes the gateway heartbeat from this value, the miss count and the TDMA
                 // retry count, so the three stay consistent.
@@ -251,12 +251,12 @@ namespace DX80
         {
             get
             {
-                return (ushort)(DeviceParameters[GatewaySystemParameters.GatewayHeartbeat] ?? 0);
+                return (ushort)(DeviceParameters[GatewaySystemParameters.SYSTEM_GW_HEART_BEAT_GATEWAY_INTERVAL] ?? 0);
             }
             set
             {
-                DeviceParameters[GatewaySystemParameters.GatewayHeartbeat] = value;
-                DeviceParametersToWrite[GatewaySystemParameters.GatewayHeartbeat] = true;
+                DeviceParameters[GatewaySystemParameters.SYSTEM_GW_HEART_BEAT_GATEWAY_INTERVAL] = value;
+                DeviceParametersToWrite[GatewaySystemParameters.SYSTEM_GW_HEART_BEAT_GATEWAY_INTERVAL] = true;
 
                 // HeartbeatTimeout is derived from this register.
                 OnPropertyChanged("HeartbeatTimeout");
@@ -332,12 +332,12 @@ namespace DX80
         {
             get
             {
-                return (PollingIntervals)(DeviceParameters[GatewaySystemParameters.PollingInterval] ?? 0);
+                return (PollingIntervals)(DeviceParameters[GatewaySystemParameters.SYSTEM_GW_POLLING_CODE] ?? 0);
             }
             set
             {
-                DeviceParameters[GatewaySystemParameters.PollingInterval] = (ushort)value;
-                DeviceParametersToWrite[GatewaySystemParameters.PollingInterval] = true;
+                DeviceParameters[GatewaySystemParameters.SYSTEM_GW_POLLING_CODE] = (ushort)value;
+                DeviceParametersToWrite[GatewaySystemParameters.SYSTEM_GW_POLLING_CODE] = true;
 
                 OnPropertyChanged();
                 // Both times are scaled by the polling interval, so bound screens must re-read
@@ -355,12 +355,12 @@ namespace DX80
         {
             get
             {
-                return (TDMASettings)(DeviceParameters[GatewaySystemParameters.TDMAWindow] ?? 0);
+                return (TDMASettings)(DeviceParameters[GatewaySystemParameters.SYSTEM_GW_RF_TIMING_CTL] ?? 0);
             }
             set
             {
-                DeviceParameters[GatewaySystemParameters.TDMAWindow] = Convert.ToUInt16(value);
-                DeviceParametersToWrite[GatewaySystemParameters.TDMAWindow] = true;
+                DeviceParameters[GatewaySystemParameters.SYSTEM_GW_RF_TIMING_CTL] = Convert.ToUInt16(value);
+                DeviceParametersToWrite[GatewaySystemParameters.SYSTEM_GW_RF_TIMING_CTL] = true;
 
                 OnPropertyChanged();
                 // The low four bits of the TDMA value are the retry exponent used in the gateway
@@ -373,12 +373,12 @@ namespace DX80
         {
             get
             {
-                return (TDMAType)(DeviceParameters[GatewaySystemParameters.TDMABehavior] ?? 0);
+                return (TDMAType)(DeviceParameters[GatewaySystemParameters.SYSTEM_GW_DYNAMIC_TDMA] ?? 0);
             }
             set
             {
-                DeviceParameters[GatewaySystemParameters.TDMABehavior] = Convert.ToUInt16(value);
-                DeviceParametersToWrite[GatewaySystemParameters.TDMABehavior] = true;
+                DeviceParameters[GatewaySystemParameters.SYSTEM_GW_DYNAMIC_TDMA] = Convert.ToUInt16(value);
+                DeviceParametersToWrite[GatewaySystemParameters.SYSTEM_GW_DYNAMIC_TDMA] = true;
 
                 OnPropertyChanged();
             }
@@ -417,14 +417,14 @@ namespace DX80
         {
             get 
             { 
-                return (ushort)(DeviceParameters[GatewaySystemParameters.RelinkCount] ?? 0);
+                return (ushort)(DeviceParameters[GatewaySystemParameters.SYSTEM_GW_VALID_MSG_COUNT] ?? 0);
             }
             set
             {
                 if (value >= 0 && value <= UInt16.MaxValue)
                 {
-                    DeviceParameters[GatewaySystemParameters.RelinkCount] = value;
-                    DeviceParametersToWrite[GatewaySystemParameters.RelinkCount] = true;
+                    DeviceParameters[GatewaySystemParameters.SYSTEM_GW_VALID_MSG_COUNT] = value;
+                    DeviceParametersToWrite[GatewaySystemParameters.SYSTEM_GW_VALID_MSG_COUNT] = true;
 
                     OnPropertyChanged();
                     OnPropertyChanged("RelinkTime");
@@ -456,12 +456,12 @@ namespace DX80
             get
             {
                 // A stored value above 255 makes Convert.ToByte throw OverflowException.
-                return Convert.ToByte(DeviceParameters[GatewaySystemParameters.MaxBadCount] ?? 0);
+                return Convert.ToByte(DeviceParameters[GatewaySystemParameters.SYSTEM_GW_MAX_FAIL_COUNT] ?? 0);
             }
             set
             {
-                DeviceParameters[GatewaySystemParameters.MaxBadCount] = Convert.ToUInt16(value);
-                DeviceParametersToWrite[GatewaySystemParameters.MaxBadCount] = true;
+                DeviceParameters[GatewaySystemParameters.SYSTEM_GW_MAX_FAIL_COUNT] = Convert.ToUInt16(value);
+                DeviceParametersToWrite[GatewaySystemParameters.SYSTEM_GW_MAX_FAIL_COUNT] = true;
 
                 OnPropertyChanged();
                 OnPropertyChanged("TimeoutTime");
@@ -555,15 +555,15 @@ namespace DX80
             {
                 // OR sets only this condition's bits, and the AND with the complement below clears
                 // only them, leaving the other conditions as they were.
-                DeviceParameters[GatewaySystemParameters.DefaultOutConditions] = (ushort)((DeviceParameters[GatewaySystemParameters.DefaultOutConditions] ?? 0) | ((UInt16)theCond));
+                DeviceParameters[GatewaySystemParameters.SYSTEM_GW_DEFAULTS_ENABLE] = (ushort)((DeviceParameters[GatewaySystemParameters.SYSTEM_GW_DEFAULTS_ENABLE] ?? 0) | ((UInt16)theCond));
             }
             else
             {
-                DeviceParameters[GatewaySystemParameters.DefaultOutConditions] = (ushort)((DeviceParameters[GatewaySystemParameters.DefaultOutConditions] ?? 0) & ~((UInt16)theCond));
+                DeviceParameters[GatewaySystemParameters.SYSTEM_GW_DEFAULTS_ENABLE] = (ushort)((DeviceParameters[GatewaySystemParameters.SYSTEM_GW_DEFAULTS_ENABLE] ?? 0) & ~((UInt16)theCond));
             }
 
             // Flagged even when the value did not change.
-            DeviceParametersToWrite[GatewaySystemParameters.DefaultOutConditions] = true;
+            DeviceParametersToWrite[GatewaySystemParameters.SYSTEM_GW_DEFAULTS_ENABLE] = true;
         }
 
         /// <summary>
@@ -598,9 +598,9 @@ namespace DX80
             ushort windowOffset = 0;
 
             // Normal mode windows
-            if (GatewayHeartbeat >= 80)
+            if (NodeHeartbeat >= 80)
             {
-                // Offset of 16 units once the gateway heartbeat reaches 80 units (5 s).
+                // Offset of 16 units once the node heartbeat reaches 80 units (5 s), as in SetHeartBeat.
                 windowOffset = 16;
             }
             else

@@ -134,7 +134,7 @@ namespace DX80
                     {
                         SourcePacked = packed;
                         if (value == 100)
-                            DestinationDevice = LinkedRadio.gateway;
+                            DestinationDevice = LinkedRadio.Gateway;
                         else
                             DestinationDevice = (LinkedRadio)device;
                     }

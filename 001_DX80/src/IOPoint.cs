@@ -95,14 +95,14 @@ namespace DX80
                 // A placeholder always reads as disabled. Otherwise only a stored 1 reads as
                 // enabled; any other value, or null, reads as false.
                 if (!IsPlaceholder)
-                    on = ((EEPROMData[IOExtendedControlParameters.IOControl] ?? 0) == 1);
+                    on = ((EEPROMData[IOExtendedControlParameters.ENABLE_FLAG] ?? 0) == 1);
 
                 return on;
             }
             set
             {
-                EEPROMData[IOExtendedControlParameters.IOControl] = (ushort?)((value == true) ? 1 : 0);
-                EEPROMDataToWrite[IOExtendedControlParameters.IOControl] = true;
+                EEPROMData[IOExtendedControlParameters.ENABLE_FLAG] = (ushort?)((value == true) ? 1 : 0);
+                EEPROMDataToWrite[IOExtendedControlParameters.ENABLE_FLAG] = true;
 
                 OnPropertyChanged();
             }
@@ -116,12 +116,12 @@ namespace DX80
             get
             {
                 // Only a stored 1 counts as inverted.
-                return ((EEPROMData[IOExtendedControlParameters.IOConfig] ?? 0) == 1);
+                return ((EEPROMData[IOExtendedControlParameters.INVERT_FLAG] ?? 0) == 1);
             }
             set
             {
-                EEPROMData[IOExtendedControlParameters.IOConfig] = (ushort?)((value == true) ? 1 : 0);
-                EEPROMDataToWrite[IOExtendedControlParameters.IOConfig] = true;
+                EEPROMData[IOExtendedControlParameters.INVERT_FLAG] = (ushort?)((value == true) ? 1 : 0);
+                EEPROMDataToWrite[IOExtendedControlParameters.INVERT_FLAG] = true;
 
                 OnPropertyChanged();
             }
@@ -137,12 +137,12 @@ namespace DX80
             get
             {
                 // Convert.ToByte throws OverflowException if the stored value is above 255.
-                return Convert.ToByte(EEPROMData[IOExtendedControlParameters.Misc] ?? 0);
+                return Convert.ToByte(EEPROMData[IOExtendedControlParameters.MISCELLANEOUS] ?? 0);
             }
             set
             {
-                EEPROMData[IOExtendedControlParameters.Misc] = Convert.ToUInt16(value);
-                EEPROMDataToWrite[IOExtendedControlParameters.Misc] = true;
+                EEPROMData[IOExtendedControlParameters.MISCELLANEOUS] = Convert.ToUInt16(value);
+                EEPROMDataToWrite[IOExtendedControlParameters.MISCELLANEOUS] = true;
 
                 OnPropertyChanged();
             }
@@ -157,12 +157,12 @@ namespace DX80
             {
                 // Counter and CounterByte read and write the same entry, but each setter raises
                 // only its own name. A binding to the other one is not refreshed until NotifyAll.
-                return (CounterConfig)(EEPROMData[IOExtendedControlParameters.Counter] ?? (ushort)CounterConfig.None);
+                return (CounterConfig)(EEPROMData[IOExtendedControlParameters.COUNTER_ENABLE] ?? (ushort)CounterConfig.None);
             }
             set
             {
-                EEPROMData[IOExtendedControlParameters.Counter] = Convert.ToUInt16(value);
-                EEPROMDataToWrite[IOExtendedControlParameters.Counter] = true;
+                EEPROMData[IOExtendedControlParameters.COUNTER_ENABLE] = Convert.ToUInt16(value);
+                EEPROMDataToWrite[IOExtendedControlParameters.COUNTER_ENABLE] = true;
 
                 OnPropertyChanged();
             }
@@ -176,12 +176,12 @@ namespace DX80
             {
                 // The cast keeps only the low 8 bits, whereas Miscellaneous and SerialAddress use
                 // Convert.ToByte, which throws above 255.
-                return (byte)(EEPROMData[IOExtendedControlParameters.Counter] ?? 0);
+                return (byte)(EEPROMData[IOExtendedControlParameters.COUNTER_ENABLE] ?? 0);
             }
             set
             {
-                EEPROMData[IOExtendedControlParameters.Counter] = Convert.ToUInt16(value);
-                EEPROMDataToWrite[IOExtendedControlParameters.Counter] = true;
+                EEPROMData[IOExtendedControlParameters.COUNTER_ENABLE] = Convert.ToUInt16(value);
+                EEPROMDataToWrite[IOExtendedControlParameters.COUNTER_ENABLE] = true;
 
                 OnPropertyChanged();
             }
@@ -194,12 +194,12 @@ namespace DX80
         {
             get
             {
-                return Convert.ToByte(EEPROMData[IOExtendedControlParameters.SerialAddress] ?? 0);
+                return Convert.ToByte(EEPROMData[IOExtendedControlParameters.SERIAL_CONFIG] ?? 0);
             }
             set
             {
-                EEPROMData[IOExtendedControlParameters.SerialAddress] = Convert.ToUInt16(value);
-                EEPROMDataToWrite[IOExtendedControlParameters.SerialAddress] = true;
+                EEPROMData[IOExtendedControlParameters.SERIAL_CONFIG] = Convert.ToUInt16(value);
+                EEPROMDataToWrite[IOExtendedControlParameters.SERIAL_CONFIG] = true;
 
                 OnPropertyChanged();
             }
@@ -214,7 +214,7 @@ namespace DX80
             {
                 // Only the low three bits select the supply. Bits 0xC0 of the same byte hold the
                 // warm-up scale read by SupplyWarmup.
-                return (PowerSupply)((byte)(EEPROMData[IOExtendedControlParameters.SupplyScale] ?? 0) & 0x07);
+                return (PowerSupply)((byte)(EEPROMData[IOExtendedControlParameters.POWER_SUPPLY_NUMBER] ?? 0) & 0x07);
             }
             set
             {
@@ -224,13 +224,13 @@ namespace DX80
                 {
                     ushort tempVal = (byte)value;
 
-                    byte powerSupplyValue = (byte)(EEPROMData[IOExtendedControlParameters.SupplyScale] ?? 0);
+                    byte powerSupplyValue = (byte)(EEPROMData[IOExtendedControlParameters.POWER_SUPPLY_NUMBER] ?? 0);
                     if ((powerSupplyValue & 0xc0) != 0)
                     {
                         tempVal |= (ushort)(powerSupplyValue & 0xc0);
                     }
 
-                    EEPROMData[IOExtendedControlParameters.SupplyScale] = tempVal;
+                    EEPROMData[IOExtendedControlParameters.POWER_SUPPLY_NUMBER] = tempVal;
                     OnPropertyChanged();
                 }
                 else
@@ -238,17 +238,17 @@ namespace DX80
                     // Turning the supply off clears the whole byte, scale included. It also turns
                     // the boost off and zeroes the warm-up, and all of these are marked for
                     // writing.
-                    EEPROMData[IOExtendedControlParameters.SupplyScale] = 0;
+                    EEPROMData[IOExtendedControlParameters.POWER_SUPPLY_NUMBER] = 0;
                     BoostVoltage = BoostPowerSetting.off;
 
-                    EEPROMData[IOExtendedControlParameters.SupplyWarmup] = 0;
-                    EEPROMDataToWrite[IOExtendedControlParameters.SupplyWarmup] = true;
+                    EEPROMData[IOExtendedControlParameters.WARMUP_TIME] = 0;
+                    EEPROMDataToWrite[IOExtendedControlParameters.WARMUP_TIME] = true;
 
                     OnPropertyChanged(nameof(SwitchPower));
                     OnPropertyChanged(nameof(SupplyWarmup));
                 }
 
-                EEPROMDataToWrite[IOExtendedControlParameters.SupplyScale] = true;
+                EEPROMDataToWrite[IOExtendedControlParameters.POWER_SUPPLY_NUMBER] = true;
             }
         }
 
@@ -262,7 +262,7 @@ namespace DX80
                 BoostPowerSetting set = BoostPowerSetting.off;
 
                 // An unset entry reads as 0xff, which is off.
-                byte boostValue = Convert.ToByte(EEPROMData[IOExtendedControlParameters.BoostAdj] ?? 0xff);
+                byte boostValue = Convert.ToByte(EEPROMData[IOExtendedControlParameters.SWITCH_POWER_VOLTAGE] ?? 0xff);
 
                 // Lower raw values select higher boost settings, and each band's lower bound is
                 // inclusive. For example, 0x50 falls in 0x45–0x7c and reads as ten. Values below
@@ -304,8 +304,8 @@ namespace DX80
             }
             set
             {
-                EEPROMData[IOExtendedControlParameters.BoostAdj] = (ushort)value;
-                EEPROMDataToWrite[IOExtendedControlParameters.BoostAdj] = true;
+                EEPROMData[IOExtendedControlParameters.SWITCH_POWER_VOLTAGE] = (ushort)value;
+                EEPROMDataToWrite[IOExtendedControlParameters.SWITCH_POWER_VOLTAGE] = true;
 
                 OnPropertyChanged();
             }
@@ -320,15 +320,15 @@ namespace DX80
         {
             get
             {
-                if (EEPROMData[IOExtendedControlParameters.IOType] == null)
+                if (EEPROMData[IOExtendedControlParameters.IO_TYPE] == null)
                     return null;
 
-                return (byte)EEPROMData[IOExtendedControlParameters.IOType];
+                return (byte)EEPROMData[IOExtendedControlParameters.IO_TYPE];
             }
             set
             {
-                EEPROMData[IOExtendedControlParameters.IOType] = (ushort?)value;
-                EEPROMDataToWrite[IOExtendedControlParameters.IOType] = true;
+                EEPROMData[IOExtendedControlParameters.IO_TYPE] = (ushort?)value;
+                EEPROMDataToWrite[IOExtendedControlParameters.IO_TYPE] = true;
 
                 OnPropertyChanged();
             }
@@ -343,7 +343,7 @@ namespace DX80
             {
                 // Bits 0xC0 of SupplyScale pick the scale; the divisor below multiplies the base
                 // 62.5 ms step.
-                PowerSupplyScale powerSupplyScale = (PowerSupplyScale)Convert.ToByte((EEPROMData[IOExtendedControlParameters.SupplyScale] ?? 0) & 0xc0);
+                PowerSupplyScale powerSupplyScale = (PowerSupplyScale)Convert.ToByte((EEPROMData[IOExtendedControlParameters.POWER_SUPPLY_NUMBER] ?? 0) & 0xc0);
                 byte powerSupplyDivisor = 0;
                 ushort tempSupplyWarmup;
 
@@ -365,7 +365,7 @@ namespace DX80
                 }
 
                 //determine if this is using a fine adjustment
-                tempSupplyWarmup = EEPROMData[IOExtendedControlParameters.SupplyWarmup] ?? 0x80;
+                tempSupplyWarmup = EEPROMData[IOExtendedControlParameters.WARMUP_TIME] ?? 0x80;
                 // Fine mode applies only when the scale bits are zero and the raw value is
                 // 0x80–0xFF. An unset warm-up is treated as 0x80 here, which reads as 0 ms.
                 if ((((byte)powerSupplyScale) == 0x00) && tempSupplyWarmup >= 0x80 && tempSupplyWarmup <= 0xFF)
@@ -393,7 +393,7 @@ namespace DX80
                 else
                 {
                     //use normal conversion
-                    prevWarmup = powerSupplyDivisor * 62.5 * (EEPROMData[IOExtendedControlParameters.SupplyWarmup] ?? 0);
+                    prevWarmup = powerSupplyDivisor * 62.5 * (EEPROMData[IOExtendedControlParameters.WARMUP_TIME] ?? 0);
                 }
 
                 // Coarse example: divisor 2 with raw 10 gives 2 × 62.5 × 10 = 1250 ms.
@@ -509,13 +509,13 @@ namespace DX80
                     // 31 ms as 0xFC, which the getter reads back as 31 ms.
                     adjustedValue = (byte)(preValue * 4 + 0x80);
                 }
-                EEPROMData[IOExtendedControlParameters.SupplyWarmup] = adjustedValue;
-                EEPROMDataToWrite[IOExtendedControlParameters.SupplyWarmup] = true;
+                EEPROMData[IOExtendedControlParameters.WARMUP_TIME] = adjustedValue;
+                EEPROMDataToWrite[IOExtendedControlParameters.WARMUP_TIME] = true;
 
                 // SwitchPower is read before this write, so the supply bits survive. The byte is
                 // rebuilt from those bits and the new scale only.
-                EEPROMData[IOExtendedControlParameters.SupplyScale] = (ushort)((byte)(Convert.ToUInt16(SwitchPower) | (byte)adjustedScale));
-                EEPROMDataToWrite[IOExtendedControlParameters.SupplyScale] = true;
+                EEPROMData[IOExtendedControlParameters.POWER_SUPPLY_NUMBER] = (ushort)((byte)(Convert.ToUInt16(SwitchPower) | (byte)adjustedScale));
+                EEPROMDataToWrite[IOExtendedControlParameters.POWER_SUPPLY_NUMBER] = true;
 
                 OnPropertyChanged();
             }

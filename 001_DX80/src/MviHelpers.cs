@@ -111,6 +111,9 @@ namespace DX80
         PARAMETER_LCD_GW_ADVANCED_LOGIC_FUNCTION = 0x2a,
         PARAMETER_LCD_GW_CHANNEL_SEARCH_MODE = 0x2b,
         PARAMETER_LCD_GW_CHANNEL_SEARCH_DURATION = 0x2c,
+        SetPllFrequency = 0x2d,
+        RFPowerOutput = 0x2e,
+        RFPollingInterval = 0x2f,
     };
     #endregion
 }

@@ -23,6 +23,13 @@ namespace DX80
         ZeroTo20maSignedAnalog,
         ZeroTo20maUnsignedAnalog,
         None,
+        ma420drive,
+        ma4conserve,
+        ma0conserve,
+        V100,
+        ma20 = ZeroTo20ma,
+        ma420 = FourTo20ma,
+        V10 = ZeroTo10V,
     }
     /// <summary>
     /// Bit flags, which may be combined in one ushort.
@@ -125,6 +132,8 @@ namespace DX80
         DATA_CODE = 25,
         INTERNAL_OUTPUT_MAP = 26,
         RESERVED = 27,
+        IO_CONFIG = 28,
+        ANALOG_CONFIG = 29,
     }
 
     /// <summary>
