@@ -1,4 +1,3 @@
-using UCT.ResourceLib;
 
 namespace UCT
 {

@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using DX80;
+using InputType = DX80.InputType;
 
 namespace UCT
 {

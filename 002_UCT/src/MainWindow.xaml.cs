@@ -7,7 +7,6 @@ using System.Xml.Serialization;
 using UCT;
 using DX80;
 using UCT.Utilities;
-using SharpRaven.Data;
 
 namespace UCT
 {
@@ -22,6 +21,13 @@ namespace UCT
             // format the same regardless of the system culture.
             this.Language = System.Windows.Markup.XmlLanguage.GetLanguage(System.Globalization.CultureInfo.GetCultureInfo("en-us").IetfLanguageTag);
             InitializeComponent();
+        }
+
+        private ViewModels.MainVM VM => (ViewModels.MainVM)DataContext;
+
+        private void Reset_Click(object sender, RoutedEventArgs e)
+        {
+            VM.Reset();
         }
     }
 }

@@ -10,7 +10,6 @@ using System.Windows.Input;
 using DX80;
 using System.Runtime.CompilerServices;
 
-using Xceed.Wpf.Toolkit.PropertyGrid.Commands;
 using UCT.ViewModels;
 
 namespace UCT
@@ -156,7 +155,7 @@ namespace UCT
                 _regsPerColumn = maxRegs / 2;
                 // The manager starts with one register at startreg. This assignment resizes it to
                 // 16 registers beginning at register 1.
-                Radio = LinkedRadio.NONE;
+                Radio = LinkedRadio.None;
 
                 // Set last so the 16 registers already exist before AddDecorators indexes them.
                 // The labelled layout is the starting state.
@@ -339,7 +338,7 @@ namespace UCT
                     // In bytespace thign looks like this:
                     // Byte 17: Inputs 8, Output 8, Output, 7
                     // Byte 18: Output6 - Output0, Skip DO 8, The rest of Register 18 is Unused
-                    int offset = (value == LinkedRadio.NONE) ? 0 : (int)value;
+                    int offset = (value == LinkedRadio.None) ? 0 : (int)value;
                     // The start register is set before the count, so the layout is first
                     // renumbered with the old count and then again at 16. If (int)value is 3, the
                     // block becomes registers 49 to 64. NONE maps to offset 0, which gives

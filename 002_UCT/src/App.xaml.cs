@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace UCT
+{
+    public partial class App : Application
+    {
+    }
+}
