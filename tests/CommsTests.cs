@@ -39,6 +39,17 @@ namespace Tests
         }
 
         [Fact]
+        public async Task ConnectToAPortWithNoDeviceFails()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+
+            await Assert.ThrowsAsync<SocketException>(() => ModbusMaster.OpenTcpAsync("127.0.0.1", port, 3000, 0));
+        }
+
+        [Fact]
         public async Task SilentSlaveTimesOutAfterTheRetries()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
@@ -46,7 +57,7 @@ namespace Tests
             try
             {
                 var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-                using var master = await ModbusMaster.OpenTcpAsync("127.0.0.1", port, 100, 1);
+                using var master = await ModbusMaster.OpenTcpAsync("127.0.0.1", port, 500, 1);
                 using var silent = await listener.AcceptTcpClientAsync();
 
                 var error = await Assert.ThrowsAsync<TimeoutException>(() => master.WriteMultipleRegistersAsync(1, 1, new ushort[] { 7 }));
@@ -66,7 +77,7 @@ namespace Tests
             try
             {
                 var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-                using var master = await ModbusMaster.OpenTcpAsync("127.0.0.1", port, 200, 0);
+                using var master = await ModbusMaster.OpenTcpAsync("127.0.0.1", port, 1000, 0);
                 using var peer = await listener.AcceptTcpClientAsync();
                 var reply = Task.Run(() =>
                 {

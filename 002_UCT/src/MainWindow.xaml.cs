@@ -21,9 +21,26 @@ namespace UCT
             // format the same regardless of the system culture.
             this.Language = System.Windows.Markup.XmlLanguage.GetLanguage(System.Globalization.CultureInfo.GetCultureInfo("en-us").IetfLanguageTag);
             InitializeComponent();
+
+            RegisterView.RemoteReadFunctionAsync = VM.ReadRegistersAsync;
+            RegisterView.RemoteWriteFunctionAsync = VM.WriteRegistersAsync;
+            // Polling runs on the token source of the command that started it, so running the
+            // command again stops it.
+            RegisterView.GetTokenSource = () => RegisterView.TokenSource = VM.CommandTokenSource;
+            RegisterViewControl.CancellationAction = RegisterView.StopPolling;
         }
 
         private ViewModels.MainVM VM => (ViewModels.MainVM)DataContext;
+
+        private void ConfigureComms_Click(object sender, RoutedEventArgs e)
+        {
+            VM.ConfigureComms(this);
+        }
+
+        private void TrafficWatcher_Click(object sender, RoutedEventArgs e)
+        {
+            VM.OpenTrafficWatcher(this);
+        }
 
         private void Reset_Click(object sender, RoutedEventArgs e)
         {

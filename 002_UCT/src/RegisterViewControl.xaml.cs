@@ -879,6 +879,17 @@ namespace UCT
         }
 
 
+        /// <summary>
+        /// Shows the read values in the chosen Format: decimal, or hexadecimal as 0x0000.
+        /// </summary>
+        private void cbRegisterViewControlDataDisplay_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (!isInit) return;
+            var hex = (Format)cbRegisterViewControlDataDisplay.SelectedIndex == Format.X;
+            foreach (var grid in new[] { dgrdRegisterViewControlReadRegsC1, dgrdRegisterViewControlReadRegsC2 })
+                ((DataGridTextColumn)grid.Columns[1]).Binding = new System.Windows.Data.Binding("Value") { StringFormat = hex ? "0x{0:X4}" : null };
+        }
+
         private void cbRegisterViewControlRegType_Logic()
         {
             DefaultForm();
