@@ -623,7 +623,7 @@ namespace DX80
         /// <summary>
         /// Clears all settings in this IO point without clearing the connection record.
         /// </summary>
-        public void Clear()
+        public virtual void Clear()
         {
             //reset all info to not available.  do not clear the id
             foreach (IOExtendedControlParameters param in SupportedFields)

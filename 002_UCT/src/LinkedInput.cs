@@ -188,10 +188,10 @@ namespace UCT
         }
 
         /// <summary>
-        /// Hides the base Clear. Setting Units to Off here goes through the clamping setter, so a
+        /// Overrides the base Clear. Setting Units to Off here goes through the clamping setter, so a
         /// linked output is re-clamped as well.
         /// </summary>
-        public new void Clear()
+        public override void Clear()
         {
             base.Clear();
             this.LinkedTo.DestinationDevice = LinkedRadio.None;

@@ -36,7 +36,7 @@ namespace UCT
             this._Span = 0;
         }
 
-        public void Clear()
+        public override void Clear()
         {
             // Clears the backing field directly, so the LinkedTo setter's reset and notifications
             // do not run. MappedOutput still reads false because the link is gone.
@@ -153,7 +153,7 @@ namespace UCT
                 if (MappedAnalogAvailable && MappedOutput)
                 {
                     // Also writes the base Zero and Span. The value may come back clamped.
-                    ResolveZeroAndFullScale(ref value, ref _Span, true);
+                    ResolveZeroAndFullScale(ref value, ref _Span, false);
 
                     this._ZeroScale = value;
 
