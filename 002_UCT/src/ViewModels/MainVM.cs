@@ -102,6 +102,10 @@ namespace UCT.ViewModels
         /// <summary>The token source of the command now running (null when none runs).</summary>
         public CancellationTokenSource CommandTokenSource => _cancel;
 
+        private CancellationToken CommandToken => _cancel?.Token ?? CancellationToken.None;
+
+        private ModbusMaster OpenMaster => _master ?? throw new InvalidOperationException("Not connected");
+
         /// <summary>
         /// Opens the communications dialog with the last saved settings. Connect opens the chosen
         /// connection and probes it by reading the gateway's status registers; Force only opens it.
@@ -143,7 +147,7 @@ namespace UCT.ViewModels
             {
                 try
                 {
-                    return (_master ?? throw new InvalidOperationException("Not connected")).SendText(text);
+                    return OpenMaster.SendText(text);
                 }
                 catch (Exception e)
                 {
@@ -159,8 +163,8 @@ namespace UCT.ViewModels
         {
             try
             {
-                var master = _master ?? throw new InvalidOperationException("Not connected");
-                var values = await master.ReadHoldingRegistersAsync((byte)slave, start, count, _cancel?.Token ?? CancellationToken.None, timeout * 1000);
+                var master = OpenMaster;
+                var values = await master.ReadHoldingRegistersAsync((byte)slave, start, count, CommandToken, timeout * 1000);
                 return values.Select(x => (ushort?)x).ToList();
             }
             catch (Exception e)
@@ -178,12 +182,12 @@ namespace UCT.ViewModels
         {
             try
             {
-                var master = _master ?? throw new InvalidOperationException("Not connected");
+                var master = OpenMaster;
                 for (int i = 0; i < values.Count; i++)
                 {
                     var run = values.Skip(i).TakeWhile(x => x != null).Select(x => x.Value).ToArray();
                     if (run.Length > 0)
-                        await master.WriteMultipleRegistersAsync((byte)slave, (ushort)(start + i), run, _cancel?.Token ?? CancellationToken.None, timeout * 1000);
+                        await master.WriteMultipleRegistersAsync((byte)slave, (ushort)(start + i), run, CommandToken, timeout * 1000);
                     i += run.Length;
                 }
                 StatusText = $"Wrote registers from {start}";
@@ -297,12 +301,12 @@ namespace UCT.ViewModels
             var name = ((IDisplayRadio)radio).LinkingDescription;
             try
             {
-                var master = _master ?? throw new InvalidOperationException("Not connected");
+                var master = OpenMaster;
                 var transfers = new RadioTransfers((register, count, token) => master.ReadHoldingRegistersAsync(GatewayID, register, count, token),
                                                    (register, values, token) => master.WriteMultipleRegistersAsync(GatewayID, register, values, token),
                                                    master.Retries);
                 StatusText = $"{name}: working";
-                await transfer(transfers, radio, _cancel?.Token ?? CancellationToken.None);
+                await transfer(transfers, radio, CommandToken);
                 StatusText = $"{name}: done";
             }
             catch (OperationCanceledException)
