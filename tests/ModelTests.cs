@@ -49,6 +49,10 @@ namespace Tests
             // NotifyAll derives the misses back from the registers.
             gateway.NotifyAll();
             Assert.Equal(3, gateway.NodeHeartbeatMisses);
+
+            gateway.NodeHeartbeatMisses = 300;
+            gateway.NotifyAll();
+            Assert.Equal(300, gateway.NodeHeartbeatMisses);
         }
 
         [Fact]
@@ -94,6 +98,16 @@ namespace Tests
             input.Threshold = 45.5m;
             Assert.Equal((ushort)4550, input[IOExtendedControlParameters.THRESHOLD]);
             Assert.Equal(45.5m, input.Threshold);
+
+            input.Units = InputUnits.Raw;
+            input.Threshold = 70000m;
+            Assert.Equal((ushort)65535, input[IOExtendedControlParameters.THRESHOLD]);
+
+            input.Units = InputUnits.Discrete;
+            input.Threshold = -1m;
+            Assert.Equal((ushort)0, input[IOExtendedControlParameters.THRESHOLD]);
+            input[IOExtendedControlParameters.THRESHOLD] = 5;
+            Assert.Equal(1m, input.Threshold);
         }
 
         [Fact]
@@ -121,6 +135,9 @@ namespace Tests
             Assert.Equal((ushort)16, input.SampleRate);
             Assert.Equal((ushort)2, input.ReportRate);
             Assert.Equal(TimeSpan.FromMilliseconds(125), input.ReportRateTimeSpan);
+
+            input.ReportRateTimeSpan = TimeSpan.FromMilliseconds(7750);
+            Assert.Equal((ushort)124, input.ReportRate);
         }
 
         [Fact]
@@ -133,6 +150,10 @@ namespace Tests
             output.HoldLastState = true;
             Assert.Equal((ushort)0xFFFF, output[IOExtendedControlParameters.DEFAULT_OUTPUT_VALUE]);
             Assert.Equal(0m, output.DefaultValue);
+
+            output.Units = OutputUnits.Discrete;
+            output.DefaultValue = -1m;
+            Assert.Equal((ushort)0, output[IOExtendedControlParameters.DEFAULT_OUTPUT_VALUE]);
         }
 
         [Fact]
@@ -153,6 +174,9 @@ namespace Tests
             point.SupplyWarmup = TimeSpan.FromMilliseconds(3);
             Assert.Equal((ushort)0x8C, point[IOExtendedControlParameters.WARMUP_TIME]);
             Assert.Equal(TimeSpan.FromMilliseconds(3), point.SupplyWarmup);
+
+            point.SupplyWarmup = TimeSpan.FromMilliseconds(100);
+            Assert.Equal(TimeSpan.FromMilliseconds(125), point.SupplyWarmup);
 
             point.SupplyWarmup = TimeSpan.FromMilliseconds(10000);
             Assert.Equal((ushort)80, point[IOExtendedControlParameters.WARMUP_TIME]);

@@ -608,7 +608,7 @@ namespace DX80
                 windowOffset = 0;
             }
 
-            _Misses = (int)(byte)((GatewayHeartbeat - NodeHeartbeat - windowOffset) / Math.Pow(2, retryCount));
+            _Misses = (int)((GatewayHeartbeat - NodeHeartbeat - windowOffset) / Math.Pow(2, retryCount));
         }
 
         /// <summary>

@@ -433,7 +433,7 @@ namespace DX80
                     else if (Math.IEEERemainder(milliseconds, divisor) != 0)
                     {
                         //increment an amount to get to an even divisor
-                        milliseconds -= Math.IEEERemainder(milliseconds, divisor);
+                        milliseconds -= milliseconds % divisor;
                         milliseconds += divisor;
                     }
 
@@ -648,10 +648,10 @@ namespace DX80
         {
             // The previous value is in 62.5 ms steps, and null counts as 0.
             TimeSpan oldTime = new TimeSpan((long)((param ?? 0) * 62.5 * TimeSpan.TicksPerMillisecond));
-            int tempTime = (int)Math.Truncate(newTime.TotalMilliseconds) / 62;
+            int tempTime = (int)Math.Round(Math.Truncate(newTime.TotalMilliseconds) / 62.5);
             double decimals = newTime.TotalMilliseconds - Math.Truncate(newTime.TotalMilliseconds);
-            // A whole-millisecond time whose count of 62 ms blocks is odd gets half a millisecond
-            // added. A typed value such as 187 then becomes 187.5 ms, exactly three steps.
+            // A whole-millisecond time nearest an odd count of 62.5 ms steps gets half a
+            // millisecond added. A typed value such as 187 then becomes 187.5 ms, exactly three steps.
             if (tempTime % 2 != 0 && decimals == 0)
             {
                 newTime = new TimeSpan((long)((Math.Truncate(newTime.TotalMilliseconds) + 0.5) * TimeSpan.TicksPerMillisecond));

@@ -433,7 +433,7 @@ namespace DX80
                         {
                             val = 1;
                         }
-                        mult = dval;
+                        mult = Convert.ToDouble(val);
                         break;
                     case InputUnits.ZeroTo20ma:
                         // Raw 65535 is 20 mA, and raw 32768 is about 10.0003 mA.
@@ -504,6 +504,10 @@ namespace DX80
                         if (val > 0 && val != 1)
                         {
                             val = 1;
+                        }
+                        else if (val < 0)
+                        {
+                            val = 0;
                         }
                         uval = Convert.ToUInt16(val);
                         break;
@@ -621,9 +625,16 @@ namespace DX80
                     case InputUnits.Raw:
                     case InputUnits.AsyncCounter16:
                     default:
-                        // Convert.ToUInt16 rounds to the nearest even integer and throws
-                        // OverflowException for values below 0 or above 65535. This branch has no
-                        // clamp.
+                        // Clamped to the ushort range; Convert.ToUInt16 rounds to the nearest even
+                        // integer.
+                        if (val > 65535)
+                        {
+                            val = 65535;
+                        }
+                        else if (val < 0)
+                        {
+                            val = 0;
+                        }
                         uval = Convert.ToUInt16(val);
                         break;
                 }

@@ -473,11 +473,14 @@ namespace DX80
                 switch (outunits)
                 {
                     case OutputUnits.Discrete:
-                        // Negative values are not clamped for Discrete, so Convert.ToUInt16 throws
-                        // OverflowException on them.
+                        // Positive values store 1 and negative values store 0.
                         if (val > 0 && val != 1)
                         {
                             val = 1;
+                        }
+                        else if (val < 0)
+                        {
+                            val = 0;
                         }
                         tmpval = Convert.ToUInt16(val);
                         break;

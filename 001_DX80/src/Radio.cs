@@ -143,12 +143,12 @@ namespace DX80
                     _Name = convertedChars;
 
                     // Any set, even to the same value, marks the name for writing. Null stores
-                    // "None" and is also marked.
+                    // "NONE" and is also marked.
                     WriteName = true;
                 }
                 else
                 {
-                    _Name = "None";
+                    _Name = "NONE";
 
                     WriteName = true;
                 }
