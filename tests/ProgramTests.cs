@@ -39,6 +39,9 @@ namespace Tests
             Assert.Equal(InputUnits.Off, input.Units);
             Assert.Null(output.LinkedTo);
             Assert.False(output.MappedAnalogAvailable);
+
+            output.LinkedTo = input;
+            Assert.False(output.MappedOutput);
         }
 
         [Fact]

@@ -108,23 +108,28 @@ namespace UCT
 
                 }
 
-                await _Delegate(RadioID, IOPoint);
-
-                //allows for in place Content restore
-                if (tcast != null)
+                try
                 {
-                    tcast.Content = prevConent;
+                    await _Delegate(RadioID, IOPoint);
                 }
-                // Caller is cleared before the cleanup and the final requery, so CanExecute
-                // already sees the idle state.
-                Caller = null;
-                if (CanCancel)
+                finally
                 {
-                    CleanupCancellationAction();
-                }
+                    //allows for in place Content restore
+                    if (tcast != null)
+                    {
+                        tcast.Content = prevConent;
+                    }
+                    // Caller is cleared before the cleanup and the final requery, so CanExecute
+                    // already sees the idle state, also when the delegate throws.
+                    Caller = null;
+                    if (CanCancel)
+                    {
+                        CleanupCancellationAction();
+                    }
 
-                //Force button states to refresh (manually force until MS fixes their class.)
-                CommandManager.InvalidateRequerySuggested();
+                    //Force button states to refresh (manually force until MS fixes their class.)
+                    CommandManager.InvalidateRequerySuggested();
+                }
 
             }
             else if (Caller == this && CanCancel)
@@ -230,24 +235,29 @@ namespace UCT
 
                 }
 
-                await _Delegate(RadioID, IOPoint);
-
-                //Do refresh action 
-                RefreshAction();
-
-                //allows for in place Content restore
-                if (tcast != null)
+                try
                 {
-                    tcast.Content = prevConent;
-                }
-                Caller = null;
-                if (CanCancel)
-                {
-                    CleanupCancellationAction();
-                }
+                    await _Delegate(RadioID, IOPoint);
 
-                //Force button states to refresh (manually force until MS fixes their class.)
-                CommandManager.InvalidateRequerySuggested();
+                    //Do refresh action 
+                    RefreshAction();
+                }
+                finally
+                {
+                    //allows for in place Content restore
+                    if (tcast != null)
+                    {
+                        tcast.Content = prevConent;
+                    }
+                    Caller = null;
+                    if (CanCancel)
+                    {
+                        CleanupCancellationAction();
+                    }
+
+                    //Force button states to refresh (manually force until MS fixes their class.)
+                    CommandManager.InvalidateRequerySuggested();
+                }
 
             }
             else if (Caller == this && CanCancel)
@@ -325,26 +335,36 @@ namespace UCT
                 {
                     tcast = param as Button;
                     prevConent = tcast.Content.ToString();
-                    // Unlike the base, the label changes to CancelVerbiage whether or not the
-                    // command can cancel.
-                    tcast.Content = ViewModels.BaseVM.CancelVerbiage;
+                    if (CanCancel)
+                    {
+                        tcast.Content = ViewModels.BaseVM.CancelVerbiage;
+                    }
+                    else
+                    {
+                        tcast.Content = "Please wait";
+                    }
                 }
 
-                await AsyncMethod();
-
-                //allows for in place Content restore
-                if (tcast != null)
+                try
                 {
-                    tcast.Content = prevConent;
+                    await AsyncMethod();
                 }
-                Caller = null;
-                if (CanCancel)
+                finally
                 {
-                    CleanupCancellationAction();
-                }
+                    //allows for in place Content restore
+                    if (tcast != null)
+                    {
+                        tcast.Content = prevConent;
+                    }
+                    Caller = null;
+                    if (CanCancel)
+                    {
+                        CleanupCancellationAction();
+                    }
 
-                //Force button states to refresh (manually force until MS fixes their class.)
-                CommandManager.InvalidateRequerySuggested();
+                    //Force button states to refresh (manually force until MS fixes their class.)
+                    CommandManager.InvalidateRequerySuggested();
+                }
             }
             else if (Caller == this && CanCancel)
             {

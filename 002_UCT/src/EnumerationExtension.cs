@@ -31,8 +31,9 @@ namespace UCT
                 return _enumType;
             }
 
-            // Accepts an enum or a nullable enum, and any other type throws. Setting the same type
-            // again does nothing.
+            // Accepts an enum or a nullable enum, and any other type throws. A nullable enum is
+            // stored as its enum type, whose values fill the list. Setting the same type again
+            // does nothing.
             private set
             {
                 if (_enumType == value)
@@ -43,7 +44,7 @@ namespace UCT
                 if (enumType.IsEnum == false)
                     throw new ArgumentException("Type must be an Enum.");
 
-                _enumType = value;
+                _enumType = enumType;
             }
         }
         public ObservableCollection<Enum> EnumCollection

@@ -38,9 +38,10 @@ namespace UCT
 
         public override void Clear()
         {
-            // Clears the backing field directly, so the LinkedTo setter's reset and notifications
-            // do not run. MappedOutput still reads false because the link is gone.
+            // Clears the backing fields directly, so the LinkedTo setter's reset and notifications
+            // do not run. The mapping is dropped with the link, so a later link starts unmapped.
             if (_LinkedTo != null) _LinkedTo = null;
+            _UseMappedInput = false;
 
             this._ZeroScale = 0;
             this._Span = 0;

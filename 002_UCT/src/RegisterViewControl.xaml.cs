@@ -228,9 +228,9 @@ namespace UCT
                     {
                         if (regVal.Value.HasValue)
                         {
-                            // Value is an int that the user can edit in the grid. Convert.ToUInt16
-                            // throws OverflowException for anything outside 0..65535.
-                            returnableValues.Add(Convert.ToUInt16(regVal.Value));
+                            // Value is an int that the user can edit in the grid, so it is clamped
+                            // to 0..65535 before the conversion.
+                            returnableValues.Add(Convert.ToUInt16(Math.Min(Math.Max(regVal.Value.Value, 0), ushort.MaxValue)));
                         } else
                         {
                             returnableValues.Add(null);
@@ -241,7 +241,7 @@ namespace UCT
                     {
                         if (regVal.Value.HasValue)
                         {
-                            returnableValues.Add(Convert.ToUInt16(regVal.Value));
+                            returnableValues.Add(Convert.ToUInt16(Math.Min(Math.Max(regVal.Value.Value, 0), ushort.MaxValue)));
                         }
                         else
                         {
@@ -860,7 +860,7 @@ namespace UCT
 
         /// <summary>
         /// Only the write grid is locked during the call. The write result is not inspected, and
-        /// EnableElements then re-enables everything.
+        /// EnableElements then re-enables what the connection allows.
         /// </summary>
         private async Task WriteAction()
         {
@@ -1034,11 +1034,12 @@ namespace UCT
 
         /// <summary>
         /// The default ~None inverts back to None, which enables everything. Passing a set makes
-        /// every element outside that set disabled.
+        /// every element outside that set disabled. While disconnected, the Disconnected set stays
+        /// disabled, so a read or write that ends after a disconnect does not unlock it.
         /// </summary>
         private void EnableElements(ElementsToDisable toTurnOn = ~ElementsToDisable.None)
         {
-            _DisabledElements = ~toTurnOn;
+            _DisabledElements = Connected ? ~toTurnOn : ~toTurnOn | Disconnected;
             this.FireAllControlEnableProps();
         }
 
